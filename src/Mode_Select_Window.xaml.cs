@@ -269,10 +269,10 @@ namespace IxmeVex
 
         private void Button_Restart_Click(object sender, RoutedEventArgs e)
         {
+            // The new instance starts before the window closes, because closing leads to
+            // Unloaded, which exits the process.
+            Process.Start(Environment.ProcessPath);
             this.Close();
-            // The window closes before the new instance starts. Because Unloaded exits the
-            // process, the line that follows may not run.
-            Process.Start(Assembly.GetExecutingAssembly().Location);
         }
 
         private void Mode_Select_Window_Loaded(object sender, RoutedEventArgs e)
