@@ -162,9 +162,9 @@ namespace IxmeVex
         }
 
         /// <summary>
-        /// This handles at most one 13-byte frame per call. The frame layout is: header, three ID
-        /// bytes, area byte, command, address, four value bytes (big-endian), then two filler
-        /// bytes.
+        /// This handles one 13-byte frame per call, and queues another call for any whole frame
+        /// still waiting. The frame layout is: header, three ID bytes, area byte, command,
+        /// address, four value bytes (big-endian), then two filler bytes.
         /// </summary>
         public void Process_COM_Receive()
         {
@@ -176,6 +176,9 @@ namespace IxmeVex
             if (received_bytes_cnt < 13) return;
 
             com1.Read(received_buff, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(Process_COM_Receive));
 
             if (received_buff[0] != Sequence_Of_Header)
             {
@@ -316,6 +319,7 @@ namespace IxmeVex
                 {
                     // * 电机极对数正常
                     TextBox_Motor_Pole_Pair_Number.Text = cur_val.ToString();
+                    TextBox_Motor_Pole_Pair_Number.Background = Brushes.White;
                     TextBox_Motor_Pole_Pair_Number.Foreground = Brushes.Black;
                     Button_Write_Motor_Pole_Pair_Number.IsEnabled = true;
                 }
@@ -593,6 +597,8 @@ namespace IxmeVex
         private void Button_Read_All_Parameters_Click(object sender, RoutedEventArgs e)
         {
             //* 设定定时器时间 读取参数间隔 50ms
+            // Removed first, so a click during a sweep still leaves a single handler.
+            Timer_Read_All_Parameters.Tick -= new EventHandler(Timer_IRQHandler_Read_All_Parameters);
             Timer_Read_All_Parameters.Tick += new EventHandler(Timer_IRQHandler_Read_All_Parameters);
             // One read is sent every 50 ms. Addresses 20 through 47 inclusive make 28 reads, about
             // 1.4 s in all. Addresses with no field here (0x1C, 0x1D, 0x23 to 0x27) are requested
@@ -834,6 +840,7 @@ namespace IxmeVex
                 if ((AD > 32000) || (AD < -32000))
                 {
                     MessageBox.Show("零点偏置范围超过限制 允许范围-32000 ~ +32000");
+                    return;
                 }
                 Serial_Port_Write_Register_Value(Sequence_Of_Reducer_Encoder_Zero_Bias, AD);
             }
@@ -1158,10 +1165,11 @@ namespace IxmeVex
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                return;
             }
 
-            // The buttons are disabled even if the write failed. In that case only the completion
-            // frame can re-enable Read and Return.
+            // The buttons are disabled only after the command went out. The completion frame
+            // re-enables Read and Return.
             Button_Auto_Settings.IsEnabled = false;
             
 

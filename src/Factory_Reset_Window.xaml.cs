@@ -74,7 +74,7 @@ namespace IxmeVex
             com1.RtsEnable = true;
 
             //This is needed when the we wait or read until NewLine is recieved.
-            com1.NewLine = "/r/n";
+            com1.NewLine = "\r\n";
 
             TextBlock_Result.Visibility = Visibility.Hidden;
         }
@@ -97,6 +97,9 @@ namespace IxmeVex
                 return;
 
             com1.Read(data, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
             if (data[0] != Sequence_Of_Header)
             {
                 // When the header does not match, everything buffered is discarded to resync,

@@ -66,7 +66,7 @@ namespace IxmeVex
             com1.ReadExisting();
             com1.RtsEnable = true;
             //This is needed when the we wait or read until NewLine is recieved.
-            com1.NewLine = "/r/n";
+            com1.NewLine = "\r\n";
             // DoWork runs on a worker thread, while ProgressChanged and RunWorkerCompleted run on
             // the UI thread. So only those two handlers may touch controls.
             BKGworker.WorkerReportsProgress = true;
@@ -111,12 +111,12 @@ namespace IxmeVex
         private void BKGworker_DoWork(object sender, DoWorkEventArgs e)
         {
             //主程序
-            FileStream file2 = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(file2);
+            using FileStream file2 = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read);
+            using BinaryReader br = new BinaryReader(file2);
             int CAN_ID_Address = 0x08010000;
 
             // Files over 114688 bytes or under 40000 bytes stop the work before anything is sent.
-            // The stream and reader stay open on those early returns.
+            // The using declarations close the stream and reader on those early returns too.
             int bin_len = (int)file2.Length;
             if (bin_len > 114688)
             {
@@ -298,11 +298,12 @@ namespace IxmeVex
         }
 
         /// <summary>
-        /// This runs on both success and early return, so only Restart is re-enabled. Open and
-        /// Download stay disabled.
+        /// This runs on success, early return and a failed write, so only Restart is re-enabled.
+        /// Open and Download stay disabled. A write that threw in DoWork is shown here.
         /// </summary>
         private void BKGworker_CompleteWork(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null) MessageBox.Show(e.Error.Message, "警告");
             Button_Restart.IsEnabled = true;
         }
 

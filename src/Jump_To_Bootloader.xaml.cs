@@ -115,9 +115,10 @@ namespace IxmeVex
             }
             catch (Exception ex)
             {
-                // A failed write is only reported. The next window still opens, even if the device
-                // never got the command.
+                // A failed write is reported and this window stays, since the device never got the
+                // command.
                 MessageBox.Show(ex.Message);
+                return;
             }
             Firmware_Update_Window firmware_update_window = new Firmware_Update_Window(com1, CAN_ID_Start);
             this.Hide();

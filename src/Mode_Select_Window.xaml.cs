@@ -170,6 +170,9 @@ namespace IxmeVex
             // will try again.
             if (rx_length < 13) return;//CAN消息长度13
             com1.Read(Revieve_Buff, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(process_comm_receive));
 
             //逻辑校验数据
             if (Revieve_Buff[0] != Sequence_Of_Header)

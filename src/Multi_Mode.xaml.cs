@@ -593,6 +593,8 @@ namespace IxmeVex
             {
                 Mode_Select_Window Next_Window = new Mode_Select_Window(this.com1, this.CAN_ID_Start);
                 Hide(); // 隐藏本窗口
+                // A hidden window is never shown again, so its display tick stops here.
+                TIM1.Stop();
                 // Unsubscribes so the hidden window stops taking frames from the shared port. A
                 // new delegate to the same instance method compares equal, so this removes the one
                 // added in the constructor.
@@ -619,8 +621,8 @@ namespace IxmeVex
         }
 
         /// <summary>
-        /// Handles at most one 13-byte frame per call. Bytes left over wait for the next
-        /// DataReceived event.
+        /// Handles one 13-byte frame per call and queues another call while a whole frame is
+        /// still waiting. A partial frame waits for the next DataReceived event.
         /// </summary>
         public void process_comm_receive()
         {
@@ -635,6 +637,9 @@ namespace IxmeVex
 
 
             com1.Read(rxbuf1, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new delegate1(process_comm_receive));
 
 
             // A wrong first byte means the stream is out of step. Everything buffered is dropped

@@ -154,6 +154,9 @@ namespace IxmeVex
             if (len < 13)
                 return;
             com1.Read(buff, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(Process_COM_Receive));
             // A wrong first byte means the stream is out of step with frame boundaries, so
             // everything buffered is discarded to resynchronise on the next frame.
             if (buff[0] != Sequence_Of_Header)
@@ -232,8 +235,9 @@ namespace IxmeVex
 
         private void Button_Read_All_Parameters_Click(object sender, RoutedEventArgs e)
         {
-            // The timer is static and Tick is added on every click; the handler removes it again
-            // only when the sweep finishes, so clicking during a sweep adds a second handler.
+            // The timer is static and the handler removes itself only when the sweep finishes, so
+            // it is removed first and a click during a sweep still leaves a single handler.
+            Timer_Read_All_Parameters.Tick -= Timer_IRQHandler_Read_All_Parameters;
             Timer_Read_All_Parameters.Tick += Timer_IRQHandler_Read_All_Parameters;
             // Reads are paced at 70 ms so each reply can arrive before the next request; the sweep
             // covers addresses 0x0F through 0x13, five requests.

@@ -168,6 +168,9 @@ namespace IxmeVex
             // a later DataReceived event.
             if (bytes_num < 13) return;
             com1.Read(rec_temp, 0, 13);
+            // One event can bring several frames; while another whole frame waits, a further pass
+            // is queued for it.
+            if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new delegate1(Process_COM_Receive));
             // When the header doesn't match, the whole input buffer is dropped so the next frame
             // starts aligned; any good frame already buffered behind it is lost too.
             if (rec_temp[0] != Sequence_Of_Header)
@@ -252,6 +255,8 @@ namespace IxmeVex
         {
             // This sends eight read requests, one per 50 ms tick, for addresses Sequence_Start to
             // Sequence_End; each reply is handled by Process_COM_Receive.
+            // Removed first, so a click during a sweep still leaves a single handler.
+            Timer_Read_PID.Tick -= new EventHandler(Time_Cycle_Read_PID_All);
             Timer_Read_PID.Tick += new EventHandler(Time_Cycle_Read_PID_All);
             Timer_Read_PID.Interval = new TimeSpan(0, 0, 0, 0, 50);     //每次变化之间间隔多久
             Timer_Read_PID.Start();
@@ -332,6 +337,8 @@ namespace IxmeVex
 
         private void Button_Write_Current_PID_Click(object sender, RoutedEventArgs e)
         {
+            // Removed first, so a second click while writing still leaves a single handler.
+            Timer_Write_PID.Tick -= new EventHandler(Timer_IRQHandler_For_Write_Current_PID);
             Timer_Write_PID.Tick += new EventHandler(Timer_IRQHandler_For_Write_Current_PID);
             Timer_Write_PID.Interval = TimeSpan.FromMilliseconds(100);
             Timer_Write_PID.Start();
@@ -374,6 +381,7 @@ namespace IxmeVex
 
         private void Button_Write_Velocity_PID_Click(object sender, RoutedEventArgs e)
         {
+            Timer_Write_PID.Tick -= new EventHandler(Timer_IRQHandler_For_Write_Velocity_PID);
             Timer_Write_PID.Tick += new EventHandler(Timer_IRQHandler_For_Write_Velocity_PID);
             Timer_Write_PID.Interval = TimeSpan.FromMilliseconds(100);
             Timer_Write_PID.Start();
@@ -411,6 +419,7 @@ namespace IxmeVex
 
         private void Button_Write_Position_PID_Click(object sender, RoutedEventArgs e)
         {
+            Timer_Write_PID.Tick -= new EventHandler(Timer_IRQHandler_For_Write_Position_PID);
             Timer_Write_PID.Tick += new EventHandler(Timer_IRQHandler_For_Write_Position_PID);
             Timer_Write_PID.Interval = TimeSpan.FromMilliseconds(100);
             Timer_Write_PID.Start();
@@ -448,6 +457,7 @@ namespace IxmeVex
 
         private void Button_Write_MIT_PID_Click(object sender, RoutedEventArgs e)
         {
+            Timer_Write_PID.Tick -= new EventHandler(Timer_IRQHandler_For_Write_MIT_PID);
             Timer_Write_PID.Tick += new EventHandler(Timer_IRQHandler_For_Write_MIT_PID);
             Timer_Write_PID.Interval = TimeSpan.FromMilliseconds(100);
             Timer_Write_PID.Start();

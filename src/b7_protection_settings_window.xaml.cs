@@ -145,8 +145,8 @@ namespace IxmeVex
 
         #region 串口中断接收函数
         /// <summary>
-        /// Fires once per burst of received bytes, not once per frame. At most one frame is parsed
-        /// each time it fires.
+        /// Fires once per burst of received bytes, not once per frame. Each pass parses one frame
+        /// and queues another pass while a whole frame is still waiting.
         /// </summary>
         public void comm_DataReceived(object sender, SerialDataReceivedEventArgs e)//串口接收事件
         {                                                                            //In this event, we'are not in UI thread,we can't access UI elements.
@@ -165,6 +165,9 @@ namespace IxmeVex
             if (byteRead >= 13)//判断数据量是否达到一帧，是则进入
             {
                 com1.Read(Sbuf, 0, 13);
+                // One event can bring several frames; while another whole frame waits, a further
+                // pass is queued for it.
+                if (com1.BytesToRead >= 13) this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new delegate1(this.Process_COM_Receive));
 
                 // On a header mismatch, everything buffered is dropped to regain frame alignment.
                 // The other checks below drop only the current frame.
@@ -275,6 +278,8 @@ namespace IxmeVex
         }
         private void Button_Read_All_Parameters_Click(object sender, RoutedEventArgs e)
         {
+            // Removed first, so a click during a walk still leaves a single handler.
+            Timer_Read_All_Parameters.Tick -= new EventHandler(Timer_IRQHandler_Read_All_Parameters);
             Timer_Read_All_Parameters.Tick += new EventHandler(Timer_IRQHandler_Read_All_Parameters);
             Timer_Read_All_Parameters.Interval = new TimeSpan(0, 0, 0, 0, 70);//读取周期为70ms
             Timer_Read_All_Parameters.Start();

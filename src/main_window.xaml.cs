@@ -50,7 +50,7 @@ namespace IxmeVex
                 comm.Open();
 
                 // Parsed after Open, so a bad hex string throws with the port already open. The
-                // catch then shows the message and closes this window.
+                // catch then shows the message and closes the port and this window.
                 CAN_ID_Start = Convert.ToInt32(TextBox_CAN_ID_Start.Text, 16);
 
                 // The same open SerialPort instance is handed on to the next window.
@@ -61,6 +61,7 @@ namespace IxmeVex
             }
             catch (Exception ex) {
                 MessageBox.Show(ex.Message);
+                comm.Close();
                 Close();
             }
         }
@@ -89,6 +90,7 @@ namespace IxmeVex
             }
             catch (Exception ex) {
                 MessageBox.Show(ex.Message);
+                comm.Close();
                 Close();
             }
         }
