@@ -8,7 +8,7 @@ using System.IO.Ports;
 namespace IxmeVex
 {
     /// <summary>
-    /// b5_PID_Settings_Window.xaml 的交互逻辑
+    /// PID_Settings_Window.xaml 的交互逻辑
     /// </summary>
     /// 
     public partial class PID_Settings_Window : Window
