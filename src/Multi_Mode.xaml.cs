@@ -181,8 +181,7 @@ namespace IxmeVex
 
 
         /// <summary>
-        /// Also used as a shift count: 0x0010 is 16, so "&gt;&gt; WM_CLOSE" and "&lt;&lt; WM_CLOSE"
-        /// move by 16 bits.
+        /// The window message that KillMessageBox posts to close the box.
         /// </summary>
         public const int WM_CLOSE = 0x0010;
 
@@ -295,8 +294,7 @@ namespace IxmeVex
             // low 5 bits of the top byte, so 0xFF000000 gives ID1 0x1F. The lowest byte is never
             // sent.
             Sequence_Of_CAN_ID1 = (byte)((CAN_ID_Start & 0x1F000000) >> 24);
-            // Shifts by 16, as WM_CLOSE is 0x10.
-            Sequence_Of_CAN_ID2 = (byte)((CAN_ID_Start & 0x00FF0000) >> WM_CLOSE);
+            Sequence_Of_CAN_ID2 = (byte)((CAN_ID_Start & 0x00FF0000) >> 16);
             Sequence_Of_CAN_ID3 = (byte)((CAN_ID_Start & 0x0000FF00) >> 8);
 
 
@@ -721,10 +719,10 @@ namespace IxmeVex
             }
             else if (rxbuf1[4] == Sequence_Of_CAN_Feedback_2)
             {
-                // Big-endian signed 32-bit. Shifts are 24, 16 (WM_CLOSE) and 8. Example: 00 01 00
+                // Big-endian signed 32-bit. Shifts are 24, 16 and 8. Example: 00 01 00
                 // 00 gives 65536.
-                Feedback_Motor_Position = (Int32)((rxbuf1[5] << 24)|(rxbuf1[6]<<WM_CLOSE)|(rxbuf1[7]<<8)|rxbuf1[8]);
-                Feedback_Reducer_Position = (Int32)((rxbuf1[9] << 24) | (rxbuf1[10] << WM_CLOSE) | (rxbuf1[11] << 8) | rxbuf1[12]);
+                Feedback_Motor_Position = (Int32)((rxbuf1[5] << 24)|(rxbuf1[6]<<16)|(rxbuf1[7]<<8)|rxbuf1[8]);
+                Feedback_Reducer_Position = (Int32)((rxbuf1[9] << 24) | (rxbuf1[10] << 16) | (rxbuf1[11] << 8) | rxbuf1[12]);
                 Receive_Count_2++;
             }
             else if (rxbuf1[4] == Sequence_Of_CAN_Feedback_3)
@@ -1869,7 +1867,7 @@ namespace IxmeVex
                 // Position is big-endian Int32 in bytes 9..12 (shifts 24, 16, 8, 0). Example: -1
                 // gives FF FF FF FF.
                 txbuf1[9] = Convert.ToByte((position_value >> 24) & 0xFF);
-                txbuf1[10] = Convert.ToByte((position_value >> WM_CLOSE) & 0xFF);
+                txbuf1[10] = Convert.ToByte((position_value >> 16) & 0xFF);
                 txbuf1[11] = Convert.ToByte((position_value >> 8) & 0xFF);
                 txbuf1[12] = Convert.ToByte(position_value & 0xFF);
 
@@ -1988,7 +1986,7 @@ namespace IxmeVex
                 txbuf1[7] = Convert.ToByte((velocity_value >> 8) & 0xFF);
                 txbuf1[8] = Convert.ToByte(velocity_value & 0xFF);
                 txbuf1[9] = Convert.ToByte((position_value >> 24) & 0xFF);
-                txbuf1[10] = Convert.ToByte((position_value >> WM_CLOSE) & 0xFF);
+                txbuf1[10] = Convert.ToByte((position_value >> 16) & 0xFF);
                 txbuf1[11] = Convert.ToByte((position_value >> 8) & 0xFF);
                 txbuf1[12] = Convert.ToByte(position_value & 0xFF);
 
@@ -2115,7 +2113,7 @@ namespace IxmeVex
                 txbuf1[7] = Convert.ToByte((velocity_value >> 8) & 0xFF);
                 txbuf1[8] = Convert.ToByte(velocity_value & 0xFF);
                 txbuf1[9] = Convert.ToByte((position_value >> 24) & 0xFF);
-                txbuf1[10] = Convert.ToByte((position_value >> WM_CLOSE) & 0xFF);
+                txbuf1[10] = Convert.ToByte((position_value >> 16) & 0xFF);
                 txbuf1[11] = Convert.ToByte((position_value >> 8) & 0xFF);
                 txbuf1[12] = Convert.ToByte(position_value & 0xFF);
 
@@ -2135,11 +2133,11 @@ namespace IxmeVex
                 // KP is big-endian in bytes 5..8 and KD in bytes 9..12. These overwrite every byte
                 // from the first frame.
                 txbuf1[5] = Convert.ToByte((kp >> 24) & 0xFF);
-                txbuf1[6] = Convert.ToByte((kp >> WM_CLOSE) & 0xFF);
+                txbuf1[6] = Convert.ToByte((kp >> 16) & 0xFF);
                 txbuf1[7] = Convert.ToByte((kp >> 8) & 0xFF);
                 txbuf1[8] = Convert.ToByte(kp & 0xFF);
                 txbuf1[9] = Convert.ToByte((kd >> 24) & 0xFF);
-                txbuf1[10] = Convert.ToByte((kd >> WM_CLOSE) & 0xFF);
+                txbuf1[10] = Convert.ToByte((kd >> 16) & 0xFF);
                 txbuf1[11] = Convert.ToByte((kd >> 8) & 0xFF);
                 txbuf1[12] = Convert.ToByte(kd & 0xFF);
 
