@@ -161,9 +161,9 @@ namespace IxmeVex
             // one added above.
             com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
 
-            Mode_Select_Window com_write_window = new Mode_Select_Window(com1 , CAN_ID_Start);
+            Mode_Select_Window mode_select_window = new Mode_Select_Window(com1 , CAN_ID_Start);
             this.Hide();
-            com_write_window.Show();
+            mode_select_window.Show();
         }
 
         private void Factory_Reset_Window_Unloaded(object sender, RoutedEventArgs e)

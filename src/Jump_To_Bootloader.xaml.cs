@@ -85,9 +85,9 @@ namespace IxmeVex
             data[11] = 0x55;
             data[12] = 0x55;
             com1.Write(data, 0, 13);
-            Mode_Select_Window com_write_window = new Mode_Select_Window(com1 , CAN_ID_Start);
+            Mode_Select_Window mode_select_window = new Mode_Select_Window(com1 , CAN_ID_Start);
             this.Hide();
-            com_write_window.Show(); 
+            mode_select_window.Show(); 
         }
 
         private void Button_Jump_To_Bootloader_Click(object sender, RoutedEventArgs e)

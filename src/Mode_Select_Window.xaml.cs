@@ -326,17 +326,17 @@ namespace IxmeVex
             else if (RadioButton_ASYNC_Mode.IsChecked == true)
             {
                 INI.WriteIni("Mode_Select_Window", "Mode", "ASYNC_Mode");
-                Multi_Mode MIT_Windows = new Multi_Mode(com1, "ASYNC_Mode", CAN_ID_Start);
+                Multi_Mode ASYNC_Mode_Windows = new Multi_Mode(com1, "ASYNC_Mode", CAN_ID_Start);
                 this.Hide();
-                MIT_Windows.Show();
+                ASYNC_Mode_Windows.Show();
                 Serial_Port_Send_Selected_Mode(Sequence_Of_ASYNC_Mode, CAN_B1_Cycle, CAN_B2_Cycle, CAN_B3_Cycle);
             }
             else if (RadioButton_Openloop_Mode.IsChecked == true)
             {
                 INI.WriteIni("Mode_Select_Window", "Mode", "Openloop_Mode");
-                Multi_Mode Position_Mode_Windows = new Multi_Mode(com1, "Openloop_Mode", CAN_ID_Start);
+                Multi_Mode Openloop_Mode_Windows = new Multi_Mode(com1, "Openloop_Mode", CAN_ID_Start);
                 this.Hide();
-                Position_Mode_Windows.Show();
+                Openloop_Mode_Windows.Show();
                 Serial_Port_Send_Selected_Mode(Sequence_Of_Openloop_Mode, CAN_B1_Cycle, CAN_B2_Cycle, CAN_B3_Cycle);
             }
             else if (RadioButton_Current_Mode.IsChecked == true)

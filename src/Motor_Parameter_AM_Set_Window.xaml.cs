@@ -585,9 +585,9 @@ namespace IxmeVex
             // handler added in the constructor. It has to happen before the next window subscribes
             // to the same port.
             com1.DataReceived -= new SerialDataReceivedEventHandler(comm_DataReceived);
-            Mode_Select_Window parameter_window = new Mode_Select_Window(com1, CAN_ID_Start);
+            Mode_Select_Window mode_select_window = new Mode_Select_Window(com1, CAN_ID_Start);
             this.Hide();
-            parameter_window.Show();
+            mode_select_window.Show();
         }
 
 

@@ -420,7 +420,7 @@ namespace IxmeVex
             com1 = comx;
             // Drops bytes that queued up while another window held the port, so the first 13-byte
             // read starts fresh.
-            try { com1.DiscardInBuffer(); } catch (Exception i) { MessageBox.Show(i.Message); }
+            try { com1.DiscardInBuffer(); } catch (Exception ex) { MessageBox.Show(ex.Message); }
             com1.RtsEnable = true;//设置接收,允许接收数据
 
 
