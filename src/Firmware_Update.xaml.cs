@@ -136,8 +136,8 @@ namespace IxmeVex
             // For example, a 50004-byte file gives 6250 full frames and a remainder of 4. That
             // trailing half frame is padded with 0xFF. Any remainder other than 0 or 4 is
             // rejected.
-            CAN_Pack_Number = (int)bin_len / 8;
-            CAN_Pack_Remain = (int)bin_len % 8;
+            CAN_Pack_Number = bin_len / 8;
+            CAN_Pack_Remain = bin_len % 8;
             if (CAN_Pack_Remain != 0 && CAN_Pack_Remain != 4)
             {
                 MessageBox.Show("Bin文件大小异常，必须是4字节的整数倍", "警告");
@@ -147,7 +147,7 @@ namespace IxmeVex
             // This length frame uses the fixed ID bytes 08 01 F0 00, not the ones from
             // CAN_ID_Start. The file length follows, most significant byte first.
             byte[] tdata = new byte[13];
-            tdata[0] = 0x88;
+            tdata[0] = Sequence_Of_Header;
             tdata[1] = 0x08;
             tdata[2] = 0x01;
             tdata[3] = 0xF0;
@@ -170,7 +170,7 @@ namespace IxmeVex
                 // The frame address is recomputed from i, so after the loop it points at the last
                 // full frame. The tail block adds 8 to get the address after it.
                 CAN_ID_Address = 0x08010000 + i * 8;
-                tdata[0] = 0x88;
+                tdata[0] = Sequence_Of_Header;
                 tdata[1] = Convert.ToByte((CAN_ID_Address >> 24) & 0xFF);
                 tdata[2] = Convert.ToByte((CAN_ID_Address >> 16) & 0xFF);
                 tdata[3] = Convert.ToByte((CAN_ID_Address >> 8) & 0xFF);
@@ -195,7 +195,7 @@ namespace IxmeVex
             if (CAN_Pack_Remain == 4)//写入最后还有4bytes,并凑满8个字节;
             {
                 CAN_ID_Address += 8;//指向新的一帧；
-                tdata[0] = 0x88;
+                tdata[0] = Sequence_Of_Header;
                 tdata[1] = Convert.ToByte((CAN_ID_Address >> 24) & 0xFF);
                 tdata[2] = Convert.ToByte((CAN_ID_Address >> 16) & 0xFF);
                 tdata[3] = Convert.ToByte((CAN_ID_Address >> 8) & 0xFF);
@@ -221,7 +221,7 @@ namespace IxmeVex
             for (int i = 0; i < CAN_Pack_Number; i++)
             {
                 CAN_ID_Address = 0x08010000 + i * 8;
-                tdata[0] = 0x88;
+                tdata[0] = Sequence_Of_Header;
                 tdata[1] = Convert.ToByte((CAN_ID_Address >> 24) & 0xFF);
                 tdata[2] = Convert.ToByte((CAN_ID_Address >> 16) & 0xFF);
                 tdata[3] = Convert.ToByte((CAN_ID_Address >> 8) & 0xFF);
@@ -245,7 +245,7 @@ namespace IxmeVex
             if (CAN_Pack_Remain == 4)//写入最后还有4bytes,并凑满8个字节;
             {
                 CAN_ID_Address += 8;//指向新的一帧；
-                tdata[0] = 0x88;
+                tdata[0] = Sequence_Of_Header;
                 tdata[1] = Convert.ToByte((CAN_ID_Address >> 24) & 0xFF);
                 tdata[2] = Convert.ToByte((CAN_ID_Address >> 16) & 0xFF);
                 tdata[3] = Convert.ToByte((CAN_ID_Address >> 8) & 0xFF);
@@ -317,16 +317,14 @@ namespace IxmeVex
             {
                 FileStream file2 = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read);
                 FileInfo file3 = new FileInfo(file1.FileName);
-                BinaryReader br = new BinaryReader(file2);
                 TextBox_BinLen.Text = file2.Length.ToString() + " Byte";
-                TextBox_BinName.Text = file3.Name.ToString();
+                TextBox_BinName.Text = file3.Name;
                 TextBox_BinTime.Text = file3.LastWriteTime.ToString();
                 // The last three characters of the timestamp text are dropped. With the usual time
                 // format, this removes the seconds.
                 TextBox_BinTime.Text = TextBox_BinTime.Text.Remove(TextBox_BinTime.Text.Length - 3);
 
                 file2.Close();
-                br.Close();
 
                 Button_WriteBinFile.IsEnabled = true;
             }

@@ -122,7 +122,7 @@ namespace IxmeVex
             }
             Firmware_Update_Window firmware_update_window = new Firmware_Update_Window(com1, CAN_ID_Start);
             this.Hide();
-            firmware_update_window.Show(); ;
+            firmware_update_window.Show();
         }
 
         private void Button_Check_Password_Click(object sender, RoutedEventArgs e)

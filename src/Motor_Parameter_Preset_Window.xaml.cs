@@ -251,12 +251,12 @@ namespace IxmeVex
         {
             // The counter is a byte, so the sweep end must stay below 0xFF or the increment would
             // wrap to 0 and never pass the end.
-            if ((byte)enter_reader_cnt <= (byte)Sequence_End)
+            if (enter_reader_cnt <= Sequence_End)
             {
                 Serial_Port_Read_Register_Value(enter_reader_cnt);
                 enter_reader_cnt++;
             }
-            else if ((byte)enter_reader_cnt > (byte)Sequence_End)
+            else if (enter_reader_cnt > Sequence_End)
             {
                 Timer_Read_All_Parameters.Tick -= Timer_IRQHandler_Read_All_Parameters;
                 Timer_Read_All_Parameters.Stop();

@@ -604,10 +604,8 @@ namespace IxmeVex
         /* 串口接收处理 */
 
 
-#pragma warning disable CS0168
         // 委托定义.
         public delegate void delegate1();
-#pragma warning restore CS0168
 
         /// <summary>
         /// SerialPort raises this on a worker thread. Processing is sent to the dispatcher because
@@ -721,8 +719,8 @@ namespace IxmeVex
             {
                 // Big-endian signed 32-bit. Shifts are 24, 16 and 8. Example: 00 01 00
                 // 00 gives 65536.
-                Feedback_Motor_Position = (Int32)((rxbuf1[5] << 24)|(rxbuf1[6]<<16)|(rxbuf1[7]<<8)|rxbuf1[8]);
-                Feedback_Reducer_Position = (Int32)((rxbuf1[9] << 24) | (rxbuf1[10] << 16) | (rxbuf1[11] << 8) | rxbuf1[12]);
+                Feedback_Motor_Position = (rxbuf1[5] << 24)|(rxbuf1[6]<<16)|(rxbuf1[7]<<8)|rxbuf1[8];
+                Feedback_Reducer_Position = (rxbuf1[9] << 24) | (rxbuf1[10] << 16) | (rxbuf1[11] << 8) | rxbuf1[12];
                 Receive_Count_2++;
             }
             else if (rxbuf1[4] == Sequence_Of_CAN_Feedback_3)
