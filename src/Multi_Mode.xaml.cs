@@ -967,7 +967,6 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_PWM_For_ASYNC_Mode.Text);
                 if (S1_value > Max_ASYNC_PWM_Value)
                 {
-                    S1_value = Max_ASYNC_PWM_Value;
                     TextBox_PWM_For_ASYNC_Mode.Text = Max_ASYNC_PWM_Value.ToString();
                     // Moves the caret to the end after replacing the text, so typing continues
                     // after the clamped value.
@@ -976,7 +975,6 @@ namespace IxmeVex
                 }
                 else if (S1_value < -Max_ASYNC_PWM_Value)
                 {
-                    S1_value = -Max_ASYNC_PWM_Value;
                     TextBox_PWM_For_ASYNC_Mode.Text = (-Max_ASYNC_PWM_Value).ToString();
                     TextBox_PWM_For_ASYNC_Mode.Select(TextBox_PWM_For_ASYNC_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }
@@ -1166,14 +1164,12 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_PWM_For_Openloop_Mode.Text);
                 if (S1_value > Max_Openloop_PWM_Value)
                 {
-                    S1_value = Max_Openloop_PWM_Value;
                     TextBox_PWM_For_Openloop_Mode.Text = Max_Openloop_PWM_Value.ToString();
                     TextBox_PWM_For_Openloop_Mode.Select(TextBox_PWM_For_Openloop_Mode.Text.Length, 0);//始终让光标的位置在最右侧
 
                 }
                 else if (S1_value < -Max_Openloop_PWM_Value)
                 {
-                    S1_value = -Max_Openloop_PWM_Value;
                     TextBox_PWM_For_Openloop_Mode.Text = (-Max_Openloop_PWM_Value).ToString();
                     TextBox_PWM_For_Openloop_Mode.Select(TextBox_PWM_For_Openloop_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }
@@ -1536,14 +1532,12 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_Velocity_Value_For_Profile_Velocity_Mode.Text);
                 if (S1_value > Max_Velocity_Value)
                 {
-                    S1_value = Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Profile_Velocity_Mode.Text = Max_Velocity_Value.ToString();
                     TextBox_Velocity_Value_For_Profile_Velocity_Mode.Select(TextBox_Velocity_Value_For_Profile_Velocity_Mode.Text.Length, 0);//始终让光标的位置在最右侧
 
                 }
                 else if (S1_value < -Max_Velocity_Value)
                 {
-                    S1_value = -Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Profile_Velocity_Mode.Text = (-Max_Velocity_Value).ToString();
                     TextBox_Velocity_Value_For_Profile_Velocity_Mode.Select(TextBox_Velocity_Value_For_Profile_Velocity_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }
@@ -1918,14 +1912,12 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_Velocity_Value_For_Profile_Position_Mode.Text);
                 if (S1_value > Max_Velocity_Value)
                 {
-                    S1_value = Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Profile_Position_Mode.Text = Max_Velocity_Value.ToString();
                     TextBox_Velocity_Value_For_Profile_Position_Mode.Select(TextBox_Velocity_Value_For_Profile_Position_Mode.Text.Length, 0);//始终让光标的位置在最右侧
 
                 }
                 else if (S1_value < -Max_Velocity_Value)
                 {
-                    S1_value = -Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Profile_Position_Mode.Text = (-Max_Velocity_Value).ToString();
                     TextBox_Velocity_Value_For_Profile_Position_Mode.Select(TextBox_Velocity_Value_For_Profile_Position_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }
@@ -2037,14 +2029,12 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_Velocity_Value_For_Position_Mode.Text);
                 if (S1_value > Max_Velocity_Value)
                 {
-                    S1_value = Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Position_Mode.Text = Max_Velocity_Value.ToString();
                     TextBox_Velocity_Value_For_Position_Mode.Select(TextBox_Velocity_Value_For_Position_Mode.Text.Length, 0);//始终让光标的位置在最右侧
 
                 }
                 else if (S1_value < -Max_Velocity_Value)
                 {
-                    S1_value = -Max_Velocity_Value;
                     TextBox_Velocity_Value_For_Position_Mode.Text = (-Max_Velocity_Value).ToString();
                     TextBox_Velocity_Value_For_Position_Mode.Select(TextBox_Velocity_Value_For_Position_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }
@@ -2189,14 +2179,12 @@ namespace IxmeVex
                 int S1_value = Int32.Parse(TextBox_Velocity_Value_For_MIT_Mode.Text);
                 if (S1_value > Max_Velocity_Value)
                 {
-                    S1_value = Max_Velocity_Value;
                     TextBox_Velocity_Value_For_MIT_Mode.Text = Max_Velocity_Value.ToString();
                     TextBox_Velocity_Value_For_MIT_Mode.Select(TextBox_Velocity_Value_For_MIT_Mode.Text.Length, 0);//始终让光标的位置在最右侧
 
                 }
                 else if (S1_value < -Max_Velocity_Value)
                 {
-                    S1_value = -Max_Velocity_Value;
                     TextBox_Velocity_Value_For_MIT_Mode.Text = (-Max_Velocity_Value).ToString();
                     TextBox_Velocity_Value_For_MIT_Mode.Select(TextBox_Velocity_Value_For_MIT_Mode.Text.Length, 0);//始终让光标的位置在最右侧
                 }

@@ -291,7 +291,6 @@ namespace IxmeVex
                 // "0" parses, so it settles after one extra pass.
                 if (para < 0)
                 {
-                    para = 0;
                     this_textbox.Text = 0.ToString();
                     this_textbox.Select(this_textbox.Text.Length, 0);
                 }
